@@ -53,6 +53,30 @@ namespace EvdeTec
 
     }
 
+    /// <summary>
+    /// The infoRequested bits read by Binominal.SyvoFen_RAR. Each takes its value from
+    /// OCClass2010.InfoRequested, so one infoRequested value means the same to SyvoFen_BL.
+    /// </summary>
+    public enum OCSFlags
+    {
+        fqOCOptionPrice = (int)OCClass2010.InfoRequested.OptionPrice,
+        fqOCDelta = (int)OCClass2010.InfoRequested.Delta,
+        fqOCGamma = (int)OCClass2010.InfoRequested.Gamma,
+        fqOCTheta = (int)OCClass2010.InfoRequested.Theta,
+        fqOCVega = (int)OCClass2010.InfoRequested.Vega,
+        fqOCRho = (int)OCClass2010.InfoRequested.Rho,
+        fqOptionImplVol = (int)OCClass2010.InfoRequested.Volatility
+    }
+
+    /// <summary>
+    /// The option-type codes as an enum, valued from OCClass2010's call and put codes.
+    /// </summary>
+    public enum OptionType
+    {
+        Call = OCClass2010.CallOption,
+        Put = OCClass2010.PutOption
+    }
+
     public struct SyvoFenStruct
     {
         public int AssetType;
