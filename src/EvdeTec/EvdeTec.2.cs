@@ -145,7 +145,7 @@ namespace EvdeTec
                 }
 
                 return true;
-            }).Where(ocs => ocs.PutBid > 0).Reverse();
+            }).Where(ocs => ocs.PutBid > 0).Reverse().ToArray();
             OCIndicators.OptionsChainStruct[] arrGreaterAtm = arr.Where(ocs => ocs.Strike >= AtmStrike).ToArray();
             var arrCall = arrGreaterAtm.TakeWhile((item, index) =>
             {
@@ -156,7 +156,7 @@ namespace EvdeTec
                 }
 
                 return true;
-            }).Where(ocs => ocs.CallBid > 0);
+            }).Where(ocs => ocs.CallBid > 0).ToArray();
             // True only when both sides stopped on a double zero bid.
             trimFrontEnd = trimFront && trimEnd;
             return arrPut.Concat(arrCall).ToArray();

@@ -1906,9 +1906,12 @@ namespace EvdeTec
         /// <param name="OCS"></param>
 	    public static void SyvoFen_BL(ref SyvoFenStruct OCS)
         {
-            // Success is assumed up front. Each later stage may overwrite ResultCode, so the value
-            // the caller sees comes from the last stage that ran.
-            OCS.ResultCode = OCClass2010.OC_SUCCEEDED;		// assume success
+            // The input checks run first, and a code other than OC_SUCCEEDED returns before any
+            // calculation. Each later stage may overwrite ResultCode, so the value the caller
+            // sees comes from the last stage that ran.
+            OCS.ResultCode = CheckForInvalidEntries(OCS);
+            if (OCS.ResultCode != OCClass2010.OC_SUCCEEDED)
+                return;
 
             // An expired option, or one with zero days left, is settled at intrinsic value without
             // calling any model. Delta is +1 or -1 only when the option is in the money, and
@@ -2213,7 +2216,7 @@ namespace EvdeTec
             if (OCS.OptionTerm == termMonthly)
                 adjustment--;
 
-            // This value is in hours, yet it is added to a figure in minutes on the next line.
+            // This value is in hours, and it enters the session minutes below as minutes.
             double timeDiffHours = OCS.LocalTimeOffset - OCS.ExchangeTimeOffset;
 
             // A session whose open and close fall on different calendar days is treated as opening
@@ -2233,7 +2236,7 @@ namespace EvdeTec
             TimeSpan cwTime = CM.TimeOfDay;
 
             double totalSessionMinutesAvailable = scTime.TotalMinutes - soTime.TotalMinutes;
-            double minutesRemaininginSession = scTime.TotalMinutes - cwTime.TotalMinutes + timeDiffHours;
+            double minutesRemaininginSession = scTime.TotalMinutes - cwTime.TotalMinutes + timeDiffHours * 60;
 
             // The remaining session minutes are clamped to the range 0 to the full session length,
             // so the fraction below stays between 0 and 1. For example, a 390-minute session with
@@ -2251,8 +2254,7 @@ namespace EvdeTec
             if (totalSessionMinutesAvailable > 0)
                 fractionaldays = minutesRemaininginSession / totalSessionMinutesAvailable;
 
-            OCS.DaysToSettlement += fractionaldays;
-            OCS.DaysToSettlement = adjustment + timeDiffHours;
+            OCS.DaysToSettlement = adjustment + fractionaldays;
 
             return OCS.ResultCode;
         }
@@ -2340,7 +2342,7 @@ namespace EvdeTec
 
             //	Set the final option values
             //          Calc option values at last i(branches) level
-            for (i = 0; i < numBranches; i++)
+            for (i = 0; i <= numBranches; i++)
             {
                 ovArray[i] = Math.Max(0, phi *
                             (assetPrice * Math.Pow(upLimit, i) *
