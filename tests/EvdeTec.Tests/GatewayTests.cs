@@ -97,12 +97,10 @@ namespace EvdeTec.Tests
         public void PercentToDoubleFindsTheMoveThatDoublesThePremium()
         {
             // A stock call at 100, strike 105, 30 days, rate and carry 0.05, volatility 0.25.
-            double premium = OCClass2010.GetApproxOptionPrice_BL(OCClass2010.CallOption, 100, 105, 30 / 365.0, 0.05, 0.05, 0.25,
-                OCClass2010.BlackScholesModel, 0, OCClass2010.styleEuropean);
+            double premium = SyvoFenTests.BlackScholes(OCClass2010.CallOption, 100, 0.25);
             double percent = Binominal.PercentToDouble(OCClass2010.CallOption, 100, 105, 30 / 365.0, 0.05, 0.05, premium,
                 OCClass2010.BlackScholesModel, 0, OCClass2010.styleEuropean, 0.25);
-            double doubled = OCClass2010.GetApproxOptionPrice_BL(OCClass2010.CallOption, 100 * (1 + percent / 100), 105, 30 / 365.0, 0.05, 0.05, 0.25,
-                OCClass2010.BlackScholesModel, 0, OCClass2010.styleEuropean);
+            double doubled = SyvoFenTests.BlackScholes(OCClass2010.CallOption, 100 * (1 + percent / 100), 0.25);
             Assert.True(Math.Abs(doubled - 2 * premium) <= 0.005, $"{percent}% gives {doubled}");
             Assert.Equal(0, Binominal.PercentToDouble(OCClass2010.CallOption, 100, 105, 30 / 365.0, 0.05, 0.05, 0.005,
                 OCClass2010.BlackScholesModel, 0, OCClass2010.styleEuropean, 0.25));

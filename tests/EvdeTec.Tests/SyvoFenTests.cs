@@ -31,7 +31,7 @@ namespace EvdeTec.Tests
             return OCS;
         }
 
-        private static double BlackScholes(int optionType, double assetPrice, double volatility)
+        internal static double BlackScholes(int optionType, double assetPrice, double volatility)
         {
             return OCClass2010.GetApproxOptionPrice_BL(optionType, assetPrice, 105, 30 / 365.0, 0.05, 0.05, volatility,
                 OCClass2010.BlackScholesModel, 0, OCClass2010.styleEuropean);
