@@ -168,15 +168,16 @@ namespace OCIndicators
                 while (dubUpsideList.Count < Length || dubDownsideList.Count < Length)
                 {
                     double returned = Math.Log(doubleList[count] / doubleList[count - 1]);
-                    dubTotalList.Add(returned);
-                    if (returned > 0) { dubUpsideList.Add(returned); }
+                    dubTotalList.Insert(0, returned);
+                    if (returned > 0) { dubUpsideList.Insert(0, returned); }
                     else if (returned < 0)
-                    { dubDownsideList.Add(returned); }
+                    { dubDownsideList.Insert(0, returned); }
                     count -= 1;
                 }
                 
-                // The up and down deviations are taken only from their own signed returns, and the
-                // total deviation uses the first Length returns collected, which are the newest.
+                // The lists are kept oldest first, so the last Length entries that StandardDeviation
+                // reads are the newest. The up and down deviations are taken only from their own
+                // signed returns.
                 double durationU = OCTools.StandardDeviation(dubUpsideList, Length);
                 double durationD = OCTools.StandardDeviation(dubDownsideList, Length);
                 double STOT = OCTools.StandardDeviation(dubTotalList, Length);
@@ -401,10 +402,10 @@ namespace OCIndicators
                     {
                         int ExtraCheckUpper = (x + 2 > OptionsChain1.Length - 1) ?
                             OptionsChain1.Length - 1 : x + 2;
+                        int ExtraCheckLower = (x - 2 < 0) ? 0 : x - 2;
                         double Lower = OptionsChain1[x - 1].Strike; double Upper = OptionsChain1[x + 1].Strike;
-                        // Reads x - 2, which goes out of range when x is 1.
-                        if (OptionsChain1[x - 1].CallBid == 0 && OptionsChain1[x - 2].CallBid != 0)
-                        { Lower = OptionsChain1[x - 2].Strike; }
+                        if (OptionsChain1[x - 1].CallBid == 0 && OptionsChain1[ExtraCheckLower].CallBid != 0)
+                        { Lower = OptionsChain1[ExtraCheckLower].Strike; }
                         if (OptionsChain1[x + 1].CallBid == 0 && OptionsChain1[ExtraCheckUpper].CallBid != 0)
                         { Upper = OptionsChain1[ExtraCheckUpper].Strike; }
                         Delta = (Upper - Lower) / 2;
@@ -488,9 +489,10 @@ namespace OCIndicators
                     {
                         int ExtraCheckUpper = (x + 2 > OptionsChain2.Length - 1) ?
                             OptionsChain2.Length - 1 : x + 2;
+                        int ExtraCheckLower = (x - 2 < 0) ? 0 : x - 2;
                         double Lower = OptionsChain2[x - 1].Strike; double Upper = OptionsChain2[x + 1].Strike;
-                        if (OptionsChain2[x - 1].CallBid == 0 && OptionsChain2[x - 2].CallBid != 0)
-                        { Lower = OptionsChain2[x - 2].Strike; }
+                        if (OptionsChain2[x - 1].CallBid == 0 && OptionsChain2[ExtraCheckLower].CallBid != 0)
+                        { Lower = OptionsChain2[ExtraCheckLower].Strike; }
 
                         if (OptionsChain2[x + 1].CallBid == 0 && OptionsChain2[ExtraCheckUpper].CallBid != 0)
                         { Upper = OptionsChain2[ExtraCheckUpper].Strike; }

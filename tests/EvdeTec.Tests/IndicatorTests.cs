@@ -14,17 +14,18 @@ namespace EvdeTec.Tests
     public class IndicatorTests
     {
         /// <summary>
-        /// Strikes 50 to 150 by 5 on an asset at 100, priced by Black-Scholes at the volatility
-        /// given; the ask is the model price and a bid under 0.05 is 0.
+        /// Twenty-one strikes by 5 from the lowest given (50 to 150 on an asset at 100 by default),
+        /// priced by Black-Scholes at the volatility given; the ask is the model price and a bid
+        /// under 0.05 is 0.
         /// </summary>
-        private static OptionsChainStruct[] Chain(double days, double volatility)
+        private static OptionsChainStruct[] Chain(double days, double volatility, double asset = 100, double lowest = 50)
         {
             return Enumerable.Range(0, 21).Select(i =>
             {
-                double strike = 50 + 5 * i;
-                double call = OCClass2010.GetApproxOptionPrice_BL(OCClass2010.CallOption, 100, strike, days / 365, 0.05, 0.05, volatility,
+                double strike = lowest + 5 * i;
+                double call = OCClass2010.GetApproxOptionPrice_BL(OCClass2010.CallOption, asset, strike, days / 365, 0.05, 0.05, volatility,
                     OCClass2010.BlackScholesModel, 0, OCClass2010.styleEuropean);
-                double put = OCClass2010.GetApproxOptionPrice_BL(OCClass2010.PutOption, 100, strike, days / 365, 0.05, 0.05, volatility,
+                double put = OCClass2010.GetApproxOptionPrice_BL(OCClass2010.PutOption, asset, strike, days / 365, 0.05, 0.05, volatility,
                     OCClass2010.BlackScholesModel, 0, OCClass2010.styleEuropean);
                 return new OptionsChainStruct { Strike = strike, CallAsk = call, CallBid = call < 0.05 ? 0 : call, PutAsk = put, PutBid = put < 0.05 ? 0 : put };
             }).ToArray();
@@ -49,6 +50,13 @@ namespace EvdeTec.Tests
 
             OptionsChainStruct[] noPuts = near.Select(o => { o.PutBid = 0; o.PutAsk = 0; return o; }).ToArray();
             Assert.Throws<InvalidOperationException>(() => Vix.VolatilityIndex_VSE(noPuts, 23 / 365.0, next, 51 / 365.0, 0.05, out trimmedSides));
+
+            // The lowest call left unquoted beside an at-the-money strike near the bottom of the
+            // chain: the call sweep's look two strikes down stays inside the chain.
+            OptionsChainStruct[] low = Chain(23, 0.2, 107, 100), lowNext = Chain(51, 0.2, 107, 100);
+            low[0].CallBid = 0;
+            Assert.Equal(0.2089, OCTools.VolatilityIndex(low, 23 / 365.0, lowNext, 51 / 365.0, 0.05), 4);
+            Assert.Equal(0.2089, Vix.VolatilityIndex_VSE(low, 23 / 365.0, lowNext, 51 / 365.0, 0.05, out trimmedSides), 4);
         }
 
         [Fact]
@@ -78,28 +86,28 @@ namespace EvdeTec.Tests
             // Five returns need six prices.
             Assert.Equal(0, OCTools.HistoricalVolatility(prices, 5));
 
-            // Log returns -0.02, +0.01, -0.01, +0.02, oldest first: the ups and the downs deviate
-            // alike, so each side takes 1/√2 of the total deviation, 0.015 a period.
+            // Calm moves, then a rally of four volatile up moves, newest last: with Length 3 each
+            // side reads its newest three returns, not the calm ones collected last by the walk.
             List<double> walk = new List<double> { 100 };
-            foreach (double r in new[] { -0.02, 0.01, -0.01, 0.02 })
+            foreach (double r in new[] { 0.001, -0.001, 0.002, -0.002, 0.001, -0.003, 0.01, 0.03, 0.02, 0.04 })
             {
-                walk.Add(walk[walk.Count - 1] * Math.Exp(r));
+                walk.Add(walk[walk.Count - 1] * (1 + r));
             }
             double upside = 0, downside = 0;
-            Assert.True(OCTools.BiasedVolatility(ref upside, ref downside, walk, 2));
-            Assert.Equal(0.015 * Math.Sqrt(252), upside, 10);
-            Assert.Equal(0.015 * Math.Sqrt(252), downside, 10);
+            Assert.True(OCTools.BiasedVolatility(ref upside, ref downside, walk, 3));
+            Assert.Equal(0.1533, upside, 4);
+            Assert.Equal(0.0158, downside, 4);
 
             double upPrice = 0, downPrice = 0;
-            Assert.True(OCTools.BiasedVolatilityPrices(100, ref upPrice, ref downPrice, walk, 2));
-            Assert.Equal(100 * (1 + upside), upPrice, 10);
-            Assert.Equal(100 * (1 - downside), downPrice, 10);
+            Assert.True(OCTools.BiasedVolatilityPrices(walk[walk.Count - 1], ref upPrice, ref downPrice, walk, 3));
+            Assert.Equal(127.0183, upPrice, 4);
+            Assert.Equal(108.3909, downPrice, 4);
 
             upside = downside = 5;
-            Assert.False(OCTools.BiasedVolatility(ref upside, ref downside, walk, 3));
+            Assert.False(OCTools.BiasedVolatility(ref upside, ref downside, walk, 6));
             Assert.Equal(0, upside);
             Assert.Equal(0, downside);
-            Assert.False(OCTools.BiasedVolatilityPrices(100, ref upPrice, ref downPrice, walk, 3));
+            Assert.False(OCTools.BiasedVolatilityPrices(100, ref upPrice, ref downPrice, walk, 6));
             Assert.Equal(100, upPrice);
             Assert.Equal(100, downPrice);
         }
@@ -135,6 +143,7 @@ namespace EvdeTec.Tests
             var fields = typeof(OCClass2010).GetFields().Where(f => f.Name.StartsWith("STR_OC_")).ToArray();
 
             Assert.Equal(22, fields.Length);
+            Assert.Equal("Option price successfully calculated.", OCClass2010.STR_OC_SUCCEEDED);
             foreach (var field in fields)
             {
                 string text = (string)field.GetValue(null);
