@@ -231,18 +231,20 @@ namespace EvdeTec
             var res = OptionsChain1.Where(ocs => ocs.CallMid > 0 && ocs.PutMid > 0).Select(ocs => new
             {
                 Diff = Math.Abs(ocs.CallMid - ocs.PutMid),
+                CallMinusPut = ocs.CallMid - ocs.PutMid,
                 FwdStrike = ocs.Strike
             }).Aggregate((p1, p2) => p1.Diff < p2.Diff ? p1 : p2);
-            diff1 = res.Diff;
+            diff1 = res.CallMinusPut;
             FF1 = res.FwdStrike;
             var res2 = OptionsChain2.Where(ocs => ocs.CallMid > 0 && ocs.PutMid > 0).Select(ocs => new
             {
                 Diff = Math.Abs(ocs.CallMid - ocs.PutMid),
+                CallMinusPut = ocs.CallMid - ocs.PutMid,
                 FwdStrike = ocs.Strike
             }).Aggregate((p1, p2) => p1.Diff < p2.Diff ? p1 : p2);
-            diff2 = res2.Diff;
+            diff2 = res2.CallMinusPut;
             FF2 = res2.FwdStrike;
-            // Find ForwardPrice : Strike* = Strike + exp(rate * time) * cdiff
+            // Find ForwardPrice : Strike* = Strike + exp(rate * time) * (call mid - put mid)
             var ForwardPrice1 = FF1 + exp1 * diff1;
             var ForwardPrice2 = FF2 + exp2 * diff2;
             // Find ATM_step : Strike Below Strike*

@@ -262,15 +262,22 @@ namespace EvdeTec
             if ((OCS.infoRequested & (int)OCSFlags.fqOCOptionPrice) != 0)
             {
                 // A volatility of zero or less, including after NE, zeroes the price and the
-                // Greeks and returns before the packed iv is written back.
+                // Greeks, keeps the NE delta and returns with the packed iv written back.
                 if (OCS.Volatility <= 0)
                 {
-                    OCS.Delta = 0;
+                    if (ivStatus != IVStatusType.NE)
+                    {
+                        OCS.Delta = 0;
+                    }
                     OCS.Theta = 0;
                     OCS.Rho = 0;
                     OCS.Gamma = 0;
                     OCS.Vega = 0;
                     OCS.OptionPrice = 0;
+                    if ((OCS.infoRequested & (int)OCSFlags.fqOptionImplVol) != 0)
+                    {
+                        OCS.Volatility = fcIv;
+                    }
                     return;
                 }
                 else

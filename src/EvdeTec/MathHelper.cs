@@ -35,11 +35,10 @@ namespace EvdeTec
 
             try
             {
-                // A zero operand returns 1 rather than the other value, so GCD(0, 6) is 1 here,
-                // not 6.
+                // A zero operand returns the other value, so GCD(0, 6) is 6.
                 if (Value1 == 0 || Value2 == 0)
                 {
-                    return 1;
+                    return Math.Abs(Value1 + Value2);
                 }
 
                 int dividend = Math.Abs(Value1), divisor = Math.Abs(Value2);

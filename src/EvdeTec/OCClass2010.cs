@@ -1076,7 +1076,7 @@ namespace EvdeTec
             if (Math.Abs(rho) < 0.3)
             {
                 Gauss = 1;
-                iTrap = 1;
+                iTrap = 3;
             }
             else if (Math.Abs(rho) < 0.75)
             {
@@ -1142,7 +1142,7 @@ namespace EvdeTec
                     hk2 = Math.Pow(h - k, 2);
 
                     W = (12 - a) / 16;
-                    WW = -a / 8;
+                    WW = (4 - a) / 8;
 
                     b = -(hk2 / ap + a) / 2;
 

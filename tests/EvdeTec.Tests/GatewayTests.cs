@@ -72,7 +72,7 @@ namespace EvdeTec.Tests
             Assert.Equal(Book_BISTData.GetBisectionTestOptionPrice(0), OCS.OptionPrice, 6);
             Assert.Equal(OCClass2010.GetDelta_BL(OCClass2010.CallOption, 15, 13, 0.25, 0.05, 0.05, IVConverter.GetIv(OCS.Volatility)), OCS.Delta, 4);
 
-            OCS = SyvoFenTests.BisectionRow(0, (int)(OCSFlags.fqOptionImplVol | OCSFlags.fqOCDelta));
+            OCS = SyvoFenTests.BisectionRow(0, ivPriceDelta);
             OCS.OptionPrice = 1.5;
             Binominal.SyvoFen_RAR(ref OCS);
             Assert.Equal(IVStatusType.NE, IVConverter.GetIvStatus(OCS.Volatility));

@@ -52,11 +52,13 @@ namespace EvdeTec.Tests
             Assert.Throws<InvalidOperationException>(() => Vix.VolatilityIndex_VSE(noPuts, 23 / 365.0, next, 51 / 365.0, 0.05, out trimmedSides));
 
             // The lowest call left unquoted beside an at-the-money strike near the bottom of the
-            // chain: the call sweep's look two strikes down stays inside the chain.
+            // chain: the call sweep's look two strikes down stays inside the chain. In the next
+            // chain the put is worth more than the call at the closest strike, 110, so the forward
+            // falls below it and the at-the-money strike is 105.
             OptionsChainStruct[] low = Chain(23, 0.2, 107, 100), lowNext = Chain(51, 0.2, 107, 100);
             low[0].CallBid = 0;
             Assert.Equal(0.2089, OCTools.VolatilityIndex(low, 23 / 365.0, lowNext, 51 / 365.0, 0.05), 4);
-            Assert.Equal(0.2089, Vix.VolatilityIndex_VSE(low, 23 / 365.0, lowNext, 51 / 365.0, 0.05, out trimmedSides), 4);
+            Assert.Equal(0.2093, Vix.VolatilityIndex_VSE(low, 23 / 365.0, lowNext, 51 / 365.0, 0.05, out trimmedSides), 4);
         }
 
         [Fact]

@@ -61,7 +61,7 @@ namespace EvdeTec.Tests
         [Fact]
         public void GcdZeroAndEmptyRules()
         {
-            Assert.Equal(1, MathHelper.GCD(0, 6));
+            Assert.Equal(6, MathHelper.GCD(0, 6));
             Assert.Equal(0, MathHelper.GCD(new int[0]));
             Assert.Equal(6, MathHelper.GCD(new[] { 12, -18 }));
         }
