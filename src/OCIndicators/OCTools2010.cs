@@ -159,13 +159,14 @@ namespace OCIndicators
             List<double> dubUpsideList = new List<double>(); List<double> dubDownsideList =
             new List<double>(); List<double> dubTotalList = new List<double>();
             // The guard only checks that 2 * Length prices exist. The walk below keeps going back
-            // until it has Length up moves and Length down moves, however many prices that takes.
+            // until it has Length up moves and Length down moves, or reaches the first price.
             if (doubleList.Count >= Length * 2)
             {
                 int count = doubleList.Count - 1;
-                // Walks backward from the newest price. Zero returns count only toward the total
-                // list, so a flat run lengthens the walk without adding to either side.
-                while (dubUpsideList.Count < Length || dubDownsideList.Count < Length)
+                // Walks backward from the newest price, at most to the first. Zero returns count
+                // only toward the total list, so a flat run lengthens the walk without adding to
+                // either side.
+                while ((dubUpsideList.Count < Length || dubDownsideList.Count < Length) && count > 0)
                 {
                     double returned = Math.Log(doubleList[count] / doubleList[count - 1]);
                     dubTotalList.Insert(0, returned);
@@ -173,6 +174,14 @@ namespace OCIndicators
                     else if (returned < 0)
                     { dubDownsideList.Insert(0, returned); }
                     count -= 1;
+                }
+                // A list with fewer than Length up or down moves, such as a steady trend, is too
+                // short, as when the guard fails.
+                if (dubUpsideList.Count < Length || dubDownsideList.Count < Length)
+                {
+                    UpsideVolatility = 0;
+                    DownsideVolatility = 0;
+                    return false;
                 }
                 
                 // The lists are kept oldest first, so the last Length entries that StandardDeviation
@@ -261,20 +270,20 @@ namespace OCIndicators
             double expTwo = Math.Exp(rate * yearsLeft2);
             double callPriceActual1 = 0;
             double callPriceActual2 = 0;
-            // The starting value 999 is an upper bound. A chain with no usable strike leaves the
-            // at-the-money strike at 0.
+            // These keep the call − put gap with its sign; the starting value 999 bounds its size.
+            // A chain with no usable strike leaves the at-the-money strike at 0.
             double lowestDifference1 = 999;
             double lowestDifference2 = 999;
 
-            // Finds the strike where the call and put mids are closest. That strike is the
-            // at-the-money reference for the first expiry.
+            // Finds the strike where the call and put mids are closest. That strike and its gap
+            // give the forward for the first expiry.
             for (int x = 0; x < OptionsChain1.Length; x++)
             {
                 double strike2 = OptionsChain1[x].Strike;
                 if (strike2 > 0 && OptionsChain1[x].CallMid > 0 && OptionsChain1[x].PutMid > 0)
                 {
-                    double test2 = Math.Abs(OptionsChain1[x].CallMid - OptionsChain1[x].PutMid);
-                    if (test2 < lowestDifference1)
+                    double test2 = OptionsChain1[x].CallMid - OptionsChain1[x].PutMid;
+                    if (Math.Abs(test2) < Math.Abs(lowestDifference1))
                     {
                         lowestDifference1 = test2;
                         callPriceActual1 = strike2;
@@ -287,8 +296,8 @@ namespace OCIndicators
                 double strike3 = OptionsChain2[x].Strike;
                 if (strike3 > 0 && OptionsChain2[x].CallMid > 0 && OptionsChain2[x].PutMid > 0)
                 {
-                    double test3 = Math.Abs(OptionsChain2[x].CallMid - OptionsChain2[x].PutMid);
-                    if (test3 < lowestDifference2)
+                    double test3 = OptionsChain2[x].CallMid - OptionsChain2[x].PutMid;
+                    if (Math.Abs(test3) < Math.Abs(lowestDifference2))
                     {
                         lowestDifference2 = test3;
                         callPriceActual2 = strike3;
@@ -296,8 +305,8 @@ namespace OCIndicators
                 }
             }
 
-            // Forward level F = K + e^(rT)·|C − P| at the closest strike. The gap is added even
-            // when the put is worth more than the call.
+            // Forward level F = K + e^(rT)·(C − P) at the closest strike, so it falls below the
+            // strike when the put is worth more than the call.
             double fStar1 = callPriceActual1 + expOne * lowestDifference1;
             double fStar2 = callPriceActual2 + expTwo * lowestDifference2;
 
@@ -307,8 +316,8 @@ namespace OCIndicators
 
             //sets the indexes pointed to the correct values
             int indexOne = -1; int indexTwo = -1;
-            // Picks the highest listed strike below the forward. Its index is where the put-side
-            // and call-side sweeps split.
+            // Picks the highest listed strike below the forward, the at-the-money strike. Its index
+            // is where the put-side and call-side sweeps split.
             for (int x = 0; x < OptionsChain1.Length; x++)
             {
                 double strike4 = OptionsChain1[x].Strike;
@@ -369,7 +378,7 @@ namespace OCIndicators
                     }
                     // Only out-of-the-money puts below the at-the-money strike are summed. Two
                     // zero bids in a row end the sweep.
-                    if (TempStrike < callPriceActual1 && blankCounter < 2)
+                    if (TempStrike < callPrice1 && blankCounter < 2)
                     {
                         if (BidMaybeZero == 0)
                         { blankCounter += 1; }
@@ -412,7 +421,7 @@ namespace OCIndicators
                     }
                     // Only calls above the at-the-money strike are summed, with the same rule that
                     // two zero bids in a row stop the sweep.
-                    if (TempStrike > callPriceActual1 && callBlankCounter < 2)
+                    if (TempStrike > callPrice1 && callBlankCounter < 2)
                     {
                         if (BidMaybeZero == 0) { callBlankCounter += 1; }
                         else
@@ -422,7 +431,7 @@ namespace OCIndicators
                             if (callBlankCounter > 0) { callBlankCounter = 0; }
                         }
                     }
-                    else if (TempStrike == callPriceActual1)
+                    else if (TempStrike == callPrice1)
                     { Answer = (Delta / (TempStrike * TempStrike)) * expOne * ((Midpoint + DumbMidpoint) / 2); SumQ1 += Answer; }
                     if (callBlankCounter == 2) { break; }
                 }
@@ -458,7 +467,7 @@ namespace OCIndicators
 
                         Delta = (Upper - Lower) / 2; //1/2 width of strikes on either side of current
                     }
-                    if (TempStrike < callPriceActual2 && blankCounter < 2)
+                    if (TempStrike < callPrice2 && blankCounter < 2)
                     {
                         if (BidMaybeZero == 0) { blankCounter += 1; }
                         else
@@ -499,7 +508,7 @@ namespace OCIndicators
 
                         Delta = (Upper - Lower) / 2;
                     }
-                    if (TempStrike > callPriceActual2 && callBlankCounter < 2)
+                    if (TempStrike > callPrice2 && callBlankCounter < 2)
                     {
                         if (BidMaybeZero == 0) { callBlankCounter += 1; }
                         else
@@ -509,7 +518,7 @@ namespace OCIndicators
                             if (callBlankCounter > 0) { callBlankCounter = 0; }
                         }
                     }
-                    else if (TempStrike == callPriceActual2)
+                    else if (TempStrike == callPrice2)
                     {
                         Answer = (Delta / (TempStrike * TempStrike)) * expTwo * ((Midpoint + DumbMidpoint) / 2);
                         SumQ2 += Answer;

@@ -125,7 +125,7 @@ namespace OCIndicators
             double FOURTH = THIRD * BPRIME;
             // these are the component parts
             double Part1 = (0.3193815 * BPRIME);
-            double Part2 = (-0.356538 * FIRST);
+            double Part2 = (-0.3565638 * FIRST);
             double Part3 = (1.781478 * SECOND);
             double Part4 = (-1.821256 * THIRD);
             double Part5 = (1.330274 * FOURTH);

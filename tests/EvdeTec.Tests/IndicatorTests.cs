@@ -57,7 +57,7 @@ namespace EvdeTec.Tests
             // falls below it and the at-the-money strike is 105.
             OptionsChainStruct[] low = Chain(23, 0.2, 107, 100), lowNext = Chain(51, 0.2, 107, 100);
             low[0].CallBid = 0;
-            Assert.Equal(0.2089, OCTools.VolatilityIndex(low, 23 / 365.0, lowNext, 51 / 365.0, 0.05), 4);
+            Assert.Equal(0.2093, OCTools.VolatilityIndex(low, 23 / 365.0, lowNext, 51 / 365.0, 0.05), 4);
             Assert.Equal(0.2093, Vix.VolatilityIndex_VSE(low, 23 / 365.0, lowNext, 51 / 365.0, 0.05, out trimmedSides), 4);
         }
 
@@ -107,6 +107,11 @@ namespace EvdeTec.Tests
 
             upside = downside = 5;
             Assert.False(OCTools.BiasedVolatility(ref upside, ref downside, walk, 6));
+            Assert.Equal(0, upside);
+            Assert.Equal(0, downside);
+            // A steady rise has no down moves: the walk stops at the first price.
+            upside = downside = 5;
+            Assert.False(OCTools.BiasedVolatility(ref upside, ref downside, walk.GetRange(6, 5), 2));
             Assert.Equal(0, upside);
             Assert.Equal(0, downside);
             Assert.False(OCTools.BiasedVolatilityPrices(100, ref upPrice, ref downPrice, walk, 6));
