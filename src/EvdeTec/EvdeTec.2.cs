@@ -230,19 +230,17 @@ namespace EvdeTec
             var diff2 = 999.0;
             var res = OptionsChain1.Where(ocs => ocs.CallMid > 0 && ocs.PutMid > 0).Select(ocs => new
             {
-                Diff = Math.Abs(ocs.CallMid - ocs.PutMid),
-                CallMinusPut = ocs.CallMid - ocs.PutMid,
+                Diff = ocs.CallMid - ocs.PutMid,
                 FwdStrike = ocs.Strike
-            }).Aggregate((p1, p2) => p1.Diff < p2.Diff ? p1 : p2);
-            diff1 = res.CallMinusPut;
+            }).Aggregate((p1, p2) => Math.Abs(p1.Diff) < Math.Abs(p2.Diff) ? p1 : p2);
+            diff1 = res.Diff;
             FF1 = res.FwdStrike;
             var res2 = OptionsChain2.Where(ocs => ocs.CallMid > 0 && ocs.PutMid > 0).Select(ocs => new
             {
-                Diff = Math.Abs(ocs.CallMid - ocs.PutMid),
-                CallMinusPut = ocs.CallMid - ocs.PutMid,
+                Diff = ocs.CallMid - ocs.PutMid,
                 FwdStrike = ocs.Strike
-            }).Aggregate((p1, p2) => p1.Diff < p2.Diff ? p1 : p2);
-            diff2 = res2.CallMinusPut;
+            }).Aggregate((p1, p2) => Math.Abs(p1.Diff) < Math.Abs(p2.Diff) ? p1 : p2);
+            diff2 = res2.Diff;
             FF2 = res2.FwdStrike;
             // Find ForwardPrice : Strike* = Strike + exp(rate * time) * (call mid - put mid)
             var ForwardPrice1 = FF1 + exp1 * diff1;
