@@ -502,7 +502,7 @@ namespace EvdeTec
         public static double CND_BL(double xValue)
         {
             double	dAbsX = Math.Abs(xValue);
-            double	dFourthPowerRoot2Pi;
+            double	dExpMinusHalfX2;
             double	dReturnValue;
 
             // Beyond |x| = 37 the tail is below double precision, so it is taken as exactly 0, and
@@ -513,9 +513,8 @@ namespace EvdeTec
             }
             else
             {
-                // This exp(−x²/2) factor is shared by both branches. Its name does not describe
-                // its value.
-                dFourthPowerRoot2Pi = Math.Exp(-1 * (dAbsX * dAbsX) / 2);
+                // This exp(−x²/2) factor is shared by both branches.
+                dExpMinusHalfX2 = Math.Exp(-1 * (dAbsX * dAbsX) / 2);
 
                 // A rational polynomial approximation is used for the central range and a
                 // continued fraction for the tail. Their coefficients must not be mixed between
@@ -540,7 +539,7 @@ namespace EvdeTec
                     denominator = (denominator * dAbsX) + 793.826512519948;
                     denominator = (denominator * dAbsX) + 440.413735824752;
 
-                    dReturnValue = dFourthPowerRoot2Pi * numerator / denominator;
+                    dReturnValue = dExpMinusHalfX2 * numerator / denominator;
                 }
                 else
                 {
@@ -554,7 +553,7 @@ namespace EvdeTec
 
                     // 2.506628274631 is √(2π), which turns the continued fraction into a density
                     // ratio.
-                    dReturnValue = dFourthPowerRoot2Pi / (denominator * 2.506628274631);
+                    dReturnValue = dExpMinusHalfX2 / (denominator * 2.506628274631);
                 } // End if (dAbsX < 7.07106781186547)
 
             } // End if (dAbsX > 37)
@@ -1000,7 +999,7 @@ namespace EvdeTec
             int Gauss;      // Guass Point
             int iTrap;      // iTrap Point
             double a, b, c, d;
-            double PI;
+            double asinRho;
             double h;
             double k;
             double ss;
@@ -1011,8 +1010,8 @@ namespace EvdeTec
             double Z;
 
             // Use Saw Tooth Variables
-            double[,] zArray = new double[OC_VOLATILITY_NOT_ACCURATE,4];
-            double[,] wArray = new double[OC_VOLATILITY_NOT_ACCURATE,4];
+            double[,] zArray = new double[11,4];
+            double[,] wArray = new double[11,4];
 
             // Use Gauss points with weights
             wArray[1,1] = 0.17132449237917;
@@ -1069,8 +1068,8 @@ namespace EvdeTec
             wArray[9,3] = 0.149172986472604;
             zArray[9,3] = -0.227785851141645;
 
-            wArray[OC_ERROR_NOT_ENOUGH_DATA,3] = 0.152753387130726;
-            zArray[OC_ERROR_NOT_ENOUGH_DATA,3] = -0.0765265211334973;
+            wArray[10,3] = 0.152753387130726;
+            zArray[10,3] = -0.0765265211334973;
 
             // Set Guess Point
             if (Math.Abs(rho) < 0.3)
@@ -1086,7 +1085,7 @@ namespace EvdeTec
             else
             {
                 Gauss = 3;
-                iTrap = OC_ERROR_NOT_ENOUGH_DATA;
+                iTrap = 10;
             }
 
             // Calculate Bivariate Normal Distribution using LaPlace Expansion
@@ -1105,21 +1104,20 @@ namespace EvdeTec
                 if (Math.Abs(rho) > 0)
                 {
                     b = (h * h + k * k) / 2;
-                    PI = ArcSin_BL(rho);        // ArcSin In Excel to verify
+                    asinRho = ArcSin_BL(rho);        // ArcSin In Excel to verify
 
                     for (d = 1; d <= iTrap; d++)
                     {
                         for (c = -1; c <= 1; c += 2)
                         {
-                            ss = Math.Sin(PI * (c * zArray[(int)d, Gauss] + 1) / 2);
+                            ss = Math.Sin(asinRho * (c * zArray[(int)d, Gauss] + 1) / 2);
                             Z = Z + wArray[(int)d, Gauss] * 
                                  Math.Exp((ss * a - b) / (1 - ss * ss));
                         }
                     }
 
-                    // The quadrature sum is scaled by asin(rho) / (4π). The 4π constant is written
-                    // out as a literal.
-                    Z = Z * PI / 12.566370614359172;
+                    // The quadrature sum is scaled by asin(rho) / (4π).
+                    Z = Z * asinRho / (4 * Math.PI);
                 }
 
                 Z = Z + CND_BL(-h) * CND_BL(-k);
@@ -1399,12 +1397,12 @@ namespace EvdeTec
             // Volatilities here are fractions, so the initial search range is 1% to 1600%.
             double volatilityFirstBracket = 0.01;      // Sigma low
             double volatilitySecondBracket = 16;     // Sigma hi
-            double volty0, volty1, volatility;
+            double firstBracketPrice, secondBracketPrice, volatility;
             double optionComparePrice = 0;
             double priceError = 0;
             int    iIter = 0;
             bool bConverged = false;
-            int ResultCode = 0;
+            int ResultCode = OCClass2010.OC_SUCCEEDED;
             double[,] tableList = new double[iterations, 2];
 
             if (yearsLeft > 0)
@@ -1432,32 +1430,32 @@ namespace EvdeTec
                     }
 
                 iIter = 0;
-                volty0 = GetApproxOptionPrice_BL(optionType, assetPrice, optionStrike,
+                firstBracketPrice = GetApproxOptionPrice_BL(optionType, assetPrice, optionStrike,
                                                     yearsLeft, rate, carry,
                                                     volatilityFirstBracket, modelType, branches, optionStyle);
                 // A NaN price at the low bracket is replaced by a small constant so that the first
                 // interpolation can still produce a number.
-                if (double.IsNaN(volty0))
-                    volty0 = 0.02;
+                if (double.IsNaN(firstBracketPrice))
+                    firstBracketPrice = 0.02;
 
-                volty1 = GetApproxOptionPrice_BL(optionType, assetPrice, optionStrike,
+                secondBracketPrice = GetApproxOptionPrice_BL(optionType, assetPrice, optionStrike,
                                                     yearsLeft, rate, carry,
                                                     volatilitySecondBracket, modelType, branches, optionStyle);
 
                 // This guard keeps the secant step below from dividing by zero or by a negative
                 // span. A negative span can appear when a model returns NaN or a non-increasing
                 // price at the bracket ends.
-                if (volty1 - volty0 < DIVBY0GUARD)
-                    volty1 = volty0 + DIVBY0GUARD;
+                if (secondBracketPrice - firstBracketPrice < DIVBY0GUARD)
+                    secondBracketPrice = firstBracketPrice + DIVBY0GUARD;
 
                 // The next guess is a linear interpolation between the two brackets (the regula
                 // falsi method), not the midpoint. For example, with brackets at 0.01 and 16
                 // priced at 0.5 and 80, and a target of 4, the guess is 0.01 + 3.5 × 15.99 / 79.5
                 // ≈ 0.714.
                 volatility = volatilityFirstBracket +
-                            (optionPrice - volty0) *
+                            (optionPrice - firstBracketPrice) *
                                 (volatilitySecondBracket - volatilityFirstBracket) /
-                                (volty1 - volty0);
+                                (secondBracketPrice - firstBracketPrice);
 
                 optionComparePrice =
                     GetApproxOptionPrice_BL(optionType, assetPrice, optionStrike,
@@ -1495,18 +1493,18 @@ namespace EvdeTec
                         volatilitySecondBracket = volatility;
                     }
 
-                    volty0 = GetApproxOptionPrice_BL(optionType, assetPrice, optionStrike,
+                    firstBracketPrice = GetApproxOptionPrice_BL(optionType, assetPrice, optionStrike,
                                 yearsLeft, rate, carry, volatilityFirstBracket, modelType, branches, optionStyle);
 
-                    volty1 = GetApproxOptionPrice_BL(optionType, assetPrice, optionStrike,
+                    secondBracketPrice = GetApproxOptionPrice_BL(optionType, assetPrice, optionStrike,
                                 yearsLeft, rate, carry, volatilitySecondBracket, modelType, branches, optionStyle);
 
-                    if (volty1 - volty0 < DIVBY0GUARD)
-                        volty1 = volty0 + DIVBY0GUARD;
+                    if (secondBracketPrice - firstBracketPrice < DIVBY0GUARD)
+                        secondBracketPrice = firstBracketPrice + DIVBY0GUARD;
 
                     volatility =    volatilityFirstBracket +
-                                    (optionPrice - volty0) *
-                                        (volatilitySecondBracket - volatilityFirstBracket) / (volty1 - volty0);
+                                    (optionPrice - firstBracketPrice) *
+                                        (volatilitySecondBracket - volatilityFirstBracket) / (secondBracketPrice - firstBracketPrice);
 
                     // Future Volatility retests
                     if (volatility < 0)
@@ -1531,11 +1529,11 @@ namespace EvdeTec
 
                 // Convergence is judged only when no error code was set inside the loop. Hitting
                 // the iteration cap is reported as OC_VOLATILITY_NOT_ACCURATE, not as a failure.
-                if (ResultCode == 0)
+                if (ResultCode == OCClass2010.OC_SUCCEEDED)
                 {
                     priceError = optionPrice - optionComparePrice;
                     bConverged = iIter < iterations;
-                    ResultCode = bConverged ? 0 : OCClass2010.OC_VOLATILITY_NOT_ACCURATE;
+                    ResultCode = bConverged ? OCClass2010.OC_SUCCEEDED : OCClass2010.OC_VOLATILITY_NOT_ACCURATE;
                 }
             }
             else
@@ -1613,7 +1611,7 @@ namespace EvdeTec
             double	carry,
             double 	volatility)
         {
-            double t, am, discount;
+            double d1, d2, density;
             double optionTheta;
 
             optionTheta = 0;
@@ -1628,33 +1626,33 @@ namespace EvdeTec
                 if (yearsLeft < 0.0027397260273972603)
                     yearsLeft = 0.0027397260273972603;
 
-                t = (Math.Log(assetPrice / optionStrike) +
+                d1 = (Math.Log(assetPrice / optionStrike) +
                         (carry + Math.Pow(volatility, 2) / 2) * yearsLeft)
                      / (volatility * Math.Sqrt(yearsLeft));
 
                 // 0.398942280407 is 1/√(2π), so this is the standard normal density at d1.
-                discount = Math.Exp(-Math.Pow(t, 2) * 0.5) * 0.398942280407;
+                density = Math.Exp(-Math.Pow(d1, 2) * 0.5) * 0.398942280407;
 
-                am = t - volatility * Math.Sqrt(yearsLeft);
+                d2 = d1 - volatility * Math.Sqrt(yearsLeft);
 
                 if (optionType == OCClass2010.CallOption)
                 {
-                    optionTheta = (-discount * assetPrice * volatility *
+                    optionTheta = (-density * assetPrice * volatility *
                                 Math.Exp((carry - rate) * yearsLeft) /
                                 (2 * Math.Sqrt(yearsLeft)) -
-                                CND_BL(t) * (carry - rate) * assetPrice *
+                                CND_BL(d1) * (carry - rate) * assetPrice *
                                 Math.Exp((carry - rate) * yearsLeft) -
-                                CND_BL(am) * rate * optionStrike * Math.Exp(-rate * yearsLeft)) *
+                                CND_BL(d2) * rate * optionStrike * Math.Exp(-rate * yearsLeft)) *
                             0.002739726027;
                 }
                 else if (optionType == OCClass2010.PutOption)
                 {
-                    optionTheta = (-discount * assetPrice * volatility *
+                    optionTheta = (-density * assetPrice * volatility *
                                 Math.Exp((carry - rate) * yearsLeft) /
                                 (2 * Math.Sqrt(yearsLeft)) +
-                                (1.0 - CND_BL(t)) * (carry - rate) * assetPrice *
+                                (1.0 - CND_BL(d1)) * (carry - rate) * assetPrice *
                                 Math.Exp((carry - rate) * yearsLeft) +
-                                (1.0 - CND_BL(am)) * rate * optionStrike *
+                                (1.0 - CND_BL(d2)) * rate * optionStrike *
                                 Math.Exp(-rate * yearsLeft)) *
                             0.002739726027;
                 }
@@ -1676,7 +1674,7 @@ namespace EvdeTec
             double	carry,
             double 	volatility)
         {
-            double d1;
+            double d2;
             double optionRho;
 
             optionRho = 0;
@@ -1686,9 +1684,8 @@ namespace EvdeTec
             // option's life (from the developer)
             if (yearsLeft > 0)
             {
-                // Despite its name, d1 holds d2 here (d1 − σ√T), which is the argument that rho
-                // uses.
-                d1 = (Math.Log(assetPrice / optionStrike) +
+                // Rho uses d2 = d1 − σ√T.
+                d2 = (Math.Log(assetPrice / optionStrike) +
                         (carry + Math.Pow(volatility, 2) / 2) * yearsLeft)
                      /
                      (volatility *
@@ -1696,10 +1693,10 @@ namespace EvdeTec
 
 
                 if (optionType == OCClass2010.CallOption)
-                    optionRho = CND_BL(d1) * yearsLeft * optionStrike *
+                    optionRho = CND_BL(d2) * yearsLeft * optionStrike *
                                 Math.Exp(-rate * yearsLeft) * 0.01;
                 else if (optionType == OCClass2010.PutOption)
-                    optionRho = (CND_BL(d1) - 1) * yearsLeft * optionStrike *
+                    optionRho = (CND_BL(d2) - 1) * yearsLeft * optionStrike *
                                 Math.Exp(-rate * yearsLeft) * 0.01;
             }
             else
@@ -1718,17 +1715,17 @@ namespace EvdeTec
             double 	volatility)
         {
             double optionGamma;
-            double discount;
+            double density;
 
             // Gamma is set to zero unless the price, time and volatility are all positive, which
             // keeps the division and the Log finite.
             if ((assetPrice > 0) && (yearsLeft > 0) && (volatility > 0))
             {
-                double tmp = (Math.Log(assetPrice / optionStrike) +
+                double d1 = (Math.Log(assetPrice / optionStrike) +
                     (carry + Math.Pow(volatility, 2) / 2) * yearsLeft)
                     / (volatility * Math.Sqrt(yearsLeft));
-                discount = Math.Exp(-Math.Pow(tmp, 2) * 0.5) * 0.398942280407;
-                optionGamma = (discount * Math.Exp((carry - rate) * yearsLeft) /
+                density = Math.Exp(-Math.Pow(d1, 2) * 0.5) * 0.398942280407;
+                optionGamma = (density * Math.Exp((carry - rate) * yearsLeft) /
                                 (assetPrice * volatility * Math.Sqrt(yearsLeft)));
             }
             else
@@ -1748,19 +1745,19 @@ namespace EvdeTec
             double 	volatility)
         {
             double optionVega;
-            double discount;
+            double density;
 
             optionVega = 0;
 
             if (yearsLeft > 0)
             {
-                discount = Math.Exp(-Math.Pow((Math.Log(assetPrice / optionStrike) +
+                density = Math.Exp(-Math.Pow((Math.Log(assetPrice / optionStrike) +
                                                 (carry + Math.Pow(volatility, 2) / 2) * yearsLeft) /
                                                (volatility * Math.Sqrt(yearsLeft)), 2) * 0.5) * 0.398942280407;
 
                 // Multiplying by 0.01 gives vega per 1 volatility point. For example, a raw vega
                 // of 25 becomes 0.25.
-                optionVega = discount * assetPrice * Math.Sqrt(yearsLeft) *
+                optionVega = density * assetPrice * Math.Sqrt(yearsLeft) *
                             Math.Exp((carry - rate) * yearsLeft) * 0.01;
             }
             else
@@ -1953,10 +1950,8 @@ namespace EvdeTec
                 return;
             }
 
-            double DaysToSettlement = 0;
-            // From here on the local variable holds years, not days, even though its name is
-            // DaysToSettlement. For example, 73 days becomes 73 / 365 = 0.2 years.
-            DaysToSettlement = OCS.DaysToSettlement / 365;
+            // The days left become years. For example, 73 days becomes 73 / 365 = 0.2 years.
+            double yearsToSettlement = OCS.DaysToSettlement / 365;
 
             OCS.Carry =
                 GetCostOfCarry(OCS.AssetType, OCS.Rate, OCS.Yield, OCS.ForeignRate);
@@ -1980,7 +1975,7 @@ namespace EvdeTec
                             OCS.OptionType, 
                             OCS.AssetPrice, 
                             OCS.StrikePrice,
-                            DaysToSettlement, 
+                            yearsToSettlement, 
                             OCS.Rate, 
                             OCS.Carry, 
                             OCS.OptionPrice,
@@ -2025,7 +2020,7 @@ namespace EvdeTec
                 {
                     OCS.OptionPrice =
                         GetApproxOptionPrice_BL(OCS.OptionType, OCS.AssetPrice, OCS.StrikePrice,
-                                                DaysToSettlement, OCS.Rate, OCS.Carry, OCS.Volatility, OCS.ModelType,
+                                                yearsToSettlement, OCS.Rate, OCS.Carry, OCS.Volatility, OCS.ModelType,
                                                 OCS.Branches, OCS.OptionStyle);
 
                     OCS.ResultCode = OCClass2010.OC_SUCCEEDED;
@@ -2046,19 +2041,19 @@ namespace EvdeTec
             {
                 OCS.Delta =
                     GetDelta_BL(OCS.OptionType, OCS.AssetPrice, OCS.StrikePrice,
-                                DaysToSettlement, OCS.Rate, OCS.Carry, OCS.Volatility);
+                                yearsToSettlement, OCS.Rate, OCS.Carry, OCS.Volatility);
                 OCS.Theta =
                     GetTheta_BL(OCS.OptionType, OCS.AssetPrice, OCS.StrikePrice,
-                                DaysToSettlement, OCS.Rate, OCS.Carry, OCS.Volatility);
+                                yearsToSettlement, OCS.Rate, OCS.Carry, OCS.Volatility);
                 OCS.Gamma =
                     GetGamma_BL(OCS.AssetPrice, OCS.StrikePrice,
-                                DaysToSettlement, OCS.Rate, OCS.Carry, OCS.Volatility);
+                                yearsToSettlement, OCS.Rate, OCS.Carry, OCS.Volatility);
                 OCS.Vega =
                     GetVega_BL(OCS.AssetPrice, OCS.StrikePrice,
-                                DaysToSettlement, OCS.Rate, OCS.Carry, OCS.Volatility);
+                                yearsToSettlement, OCS.Rate, OCS.Carry, OCS.Volatility);
                 OCS.Rho =
                     GetRho_BL(OCS.OptionType, OCS.AssetPrice,
-                                OCS.StrikePrice, DaysToSettlement, OCS.Rate,
+                                OCS.StrikePrice, yearsToSettlement, OCS.Rate,
                                 OCS.Carry, OCS.Volatility);
             }
 
@@ -2227,13 +2222,9 @@ namespace EvdeTec
                 OCS.Session1Open = OCS.Session1Open.Date;                // Midnite
             }
 
-            DateTime SO = OCS.Session1Open;
-            DateTime SC = OCS.Session1Close;
-            DateTime CM = OCS.CurrentDateTime;
-
-            TimeSpan soTime = SO.TimeOfDay;
-            TimeSpan scTime = SC.TimeOfDay;
-            TimeSpan cwTime = CM.TimeOfDay;
+            TimeSpan soTime = OCS.Session1Open.TimeOfDay;
+            TimeSpan scTime = OCS.Session1Close.TimeOfDay;
+            TimeSpan cwTime = OCS.CurrentDateTime.TimeOfDay;
 
             double totalSessionMinutesAvailable = scTime.TotalMinutes - soTime.TotalMinutes;
             double minutesRemaininginSession = scTime.TotalMinutes - cwTime.TotalMinutes + timeDiffHours * 60;
