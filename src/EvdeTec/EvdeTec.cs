@@ -22,7 +22,7 @@ namespace EvdeTec
             // The remainder gives back the iv. Rounding to Log10(100000) = 5 decimals drops the
             // floating-point noise that the packing adds, so any precision finer than 1e-5 is
             // lost.
-            return Math.Round((double)(d % (double)StatusBASE), (int)Math.Log(StatusBASE, 10));
+            return Math.Round(d % StatusBASE, (int)Math.Log(StatusBASE, 10));
         }
         public static double MergeStatus(double iv, IVStatusType st)
         {
@@ -122,14 +122,14 @@ namespace EvdeTec
                 OCS.Rho = 0;
                 OCS.Gamma = 0;
                 OCS.Vega = 0;
-                // At expiry, type 3 (call) in or at the money keeps delta 1 and type 2 (put) keeps
-                // delta -1. At-the-money counts as in the money for both types.
-                if ((OCS.OptionType == 3) && (OCS.StrikePrice <= OCS.AssetPrice))
+                // At expiry, a call in or at the money keeps delta 1 and a put keeps delta -1.
+                // At-the-money counts as in the money for both types.
+                if ((OCS.OptionType == OCClass2010.CallOption) && (OCS.StrikePrice <= OCS.AssetPrice))
                 {
                     OCS.Delta = 1;
                     return;
                 }
-                if ((OCS.OptionType == 2) && (OCS.StrikePrice >= OCS.AssetPrice))
+                if ((OCS.OptionType == OCClass2010.PutOption) && (OCS.StrikePrice >= OCS.AssetPrice))
                 {
                     OCS.Delta = -1;
                 }
@@ -181,11 +181,11 @@ namespace EvdeTec
                 OCS.Gamma = 0;
                 OCS.Vega = 0;
                 OCS.OptionPrice = 0;
-                if ((OCS.OptionType == 3) && (OCS.StrikePrice <= OCS.AssetPrice))
+                if ((OCS.OptionType == OCClass2010.CallOption) && (OCS.StrikePrice <= OCS.AssetPrice))
                 {
                     OCS.Delta = 1;
                 }
-                else if ((OCS.OptionType == 2) && (OCS.StrikePrice >= OCS.AssetPrice))
+                else if ((OCS.OptionType == OCClass2010.PutOption) && (OCS.StrikePrice >= OCS.AssetPrice))
                 {
                     OCS.Delta = -1;
                 }
@@ -200,7 +200,7 @@ namespace EvdeTec
                 OCS.Rho = 0;
                 OCS.Gamma = 0;
                 OCS.Vega = 0;
-                OCS.OptionPrice = OCClass2010.GetIntrinsicValue(OCS.AssetPrice, OCS.OptionType, OCS.StrikePrice); ;
+                OCS.OptionPrice = OCClass2010.GetIntrinsicValue(OCS.AssetPrice, OCS.OptionType, OCS.StrikePrice);
                 return;
             }
 
@@ -247,11 +247,11 @@ namespace EvdeTec
                 OCS.Vega = 0;
                 OCS.Volatility = 0;
 
-                if (OCS.OptionType == (int)OptionType.Call)
+                if (OCS.OptionType == OCClass2010.CallOption)
                 {
                     OCS.Delta = 1;
                 }
-                else if (OCS.OptionType == (int)OptionType.Put)
+                else if (OCS.OptionType == OCClass2010.PutOption)
                 {
                     OCS.Delta = -1;
                 }
@@ -316,11 +316,9 @@ namespace EvdeTec
 
         #region Tests
         /// <summary>
-        /// Bisection on volatility against the tree price. Despite their names, upperOptionPrice
-        /// holds the trial volatility and lowerOptionPrice holds the price at that volatility.
-        /// candidateVolatility and record_candidateVolatility are the low and high bracket ends.
-        /// iteration counts tree evaluations, starting at 2 for the two probes at volatilities 0.1
-        /// and 5.
+        /// Bisection on volatility against the tree price. trialPrice is the price at
+        /// trialVolatility, and lowVolatility and highVolatility are the bracket ends. iteration
+        /// counts tree evaluations, starting at 2 for the two probes at volatilities 0.1 and 5.
         /// </summary>
         private static IVStruct CalculateIV_RAR(
             int optionType, 
@@ -379,10 +377,10 @@ namespace EvdeTec
             }
 
             //Establish candidates
-            double lowerOptionPrice = 0;
-            double upperOptionPrice = 0;
-            double candidateVolatility = 0.001;
-            double record_candidateVolatility = 15.0;
+            double trialPrice = 0;
+            double trialVolatility = 0;
+            double lowVolatility = 0.001;
+            double highVolatility = 15.0;
 
             
             //Some quick bounds checking to ensure that the result lies within a reasonable range
@@ -390,28 +388,28 @@ namespace EvdeTec
             //If the option price is less than the lower option price, then change the bounds of the binominal tree search
             if (targetOptionPrice <= lower)
             {
-                candidateVolatility = 0;
-                record_candidateVolatility = 0.1;
+                lowVolatility = 0;
+                highVolatility = 0.1;
 
-                lowerOptionPrice = lower;
-                upperOptionPrice = record_candidateVolatility;
+                trialPrice = lower;
+                trialVolatility = highVolatility;
             }
 
             //If the option price is greater than the lower option, but less than the upper option, then change the bounds of the binominal tree search
             else if (targetOptionPrice <= upper)
             {
-                candidateVolatility = 0.1;
-                record_candidateVolatility = 5;
+                lowVolatility = 0.1;
+                highVolatility = 5;
 
-                lowerOptionPrice = upper;
-                upperOptionPrice = record_candidateVolatility;
+                trialPrice = upper;
+                trialVolatility = highVolatility;
             }
 
             //If the option price is greater than the upper option price, then change the bounds of the binominal tree search
             if (targetOptionPrice > upper)
             {
-                candidateVolatility = 5.0;
-                record_candidateVolatility = 15.15;
+                lowVolatility = 5.0;
+                highVolatility = 15.15;
                 double upper15 = OCClass2010.GetApproxOptionPrice_BL(optionType, assetPrice, optionStrike, yearsLeft, rate, carry, 15, modelType, branches, optionStyle);
                 iteration++;
                 if (targetOptionPrice > upper15)
@@ -427,39 +425,39 @@ namespace EvdeTec
             double tolerance = 9.999999999999999E-10;
 
             //Run the bisection
-            while ((iteration <= 75) && (Math.Abs(lowerOptionPrice - targetOptionPrice) > tolerance))
+            while ((iteration <= 75) && (Math.Abs(trialPrice - targetOptionPrice) > tolerance))
             {
                 // Takes the midpoint of the bracket. For example, with a bracket of 0.1 to 5 the
                 // first trial is 0.1 + 4.9*0.5 = 2.55.
-                upperOptionPrice = candidateVolatility + Math.Abs(record_candidateVolatility - candidateVolatility) * 0.5;
-                lowerOptionPrice = OCClass2010.GetApproxOptionPrice_BL(optionType, assetPrice, optionStrike, yearsLeft, rate, carry, upperOptionPrice, modelType, branches, optionStyle);
+                trialVolatility = lowVolatility + Math.Abs(highVolatility - lowVolatility) * 0.5;
+                trialPrice = OCClass2010.GetApproxOptionPrice_BL(optionType, assetPrice, optionStrike, yearsLeft, rate, carry, trialVolatility, modelType, branches, optionStyle);
                 iteration++;
 
                 // The bracket moves on the assumption that price rises with volatility.
-                if (lowerOptionPrice < targetOptionPrice)
+                if (trialPrice < targetOptionPrice)
                 {
-                    candidateVolatility = upperOptionPrice;
+                    lowVolatility = trialVolatility;
                 }
                 else
                 {
-                    record_candidateVolatility = upperOptionPrice;
+                    highVolatility = trialVolatility;
                 }
             }
 
             //Final bounds check
-            double upperPrice = upperOptionPrice + 0.01;
+            double bumpedVolatility = trialVolatility + 0.01;
             // The price is taken again at trial volatility + 0.01. A change below 1e-6 means price
             // is insensitive to volatility, so the result is reported as volatility 0 with the
             // Tiny_Vega status.
-            double upperPrice15 = OCClass2010.GetApproxOptionPrice_BL(optionType, assetPrice, optionStrike, yearsLeft, rate, carry, upperPrice, modelType, branches, optionStyle);
+            double bumpedPrice = OCClass2010.GetApproxOptionPrice_BL(optionType, assetPrice, optionStrike, yearsLeft, rate, carry, bumpedVolatility, modelType, branches, optionStyle);
             iteration++;
 
             //Check that the value of 1%, 1 tic is tthe correct price if the volatility got to an upper cycle
-            double vegaPrice = upperPrice15 - lowerOptionPrice;
+            double vegaPrice = bumpedPrice - trialPrice;
             IVStatusType statusmsg = IVStatusType.OK;
             if (vegaPrice < 0.000001)
             {
-                upperOptionPrice = 0;
+                trialVolatility = 0;
                 statusmsg = IVStatusType.Tiny_Vega_Vol0; //No volatility, no movement, like a frozen date, no result
             }
             else if (iteration < 75)
@@ -470,7 +468,7 @@ namespace EvdeTec
             {
                 statusmsg = IVStatusType.NoConverge; //Failed to converge within 75 iterations
             }
-            ivs.implVol = upperOptionPrice;
+            ivs.implVol = trialVolatility;
             //Write the results
             ivs.iterations = iteration;
             ivs.Status = statusmsg;
@@ -517,13 +515,13 @@ namespace EvdeTec
             //Set the tolerance of the calculation, just because 2 double numbers are equal, doesn't mean the answers are accurate
             int iteration = 0;
             int maxIterations = 75;
-            double upperAssetPrice = 0.01;
-            double lowerAssetPrice = 10000;
-            double assetPricePrice = 0;
+            double lowAssetPrice = 0.01;
+            double highAssetPrice = 10000;
+            double trialAssetPrice = 0;
             double tolerance = 0.005;
 
             double optionPrice = 0;
-            double candidateAssetPrice = 0;
+            double doubledPrice = 0;
 
             // Targets below 0.01 return 0 without searching.
             if (targetOptionPrice < 0.01)
@@ -532,14 +530,14 @@ namespace EvdeTec
             }
             else
             {
-                candidateAssetPrice = targetOptionPrice * 2;
+                doubledPrice = targetOptionPrice * 2;
             }
 
-            while ((iteration <= maxIterations) && (Math.Abs(optionPrice - candidateAssetPrice) > tolerance))
+            while ((iteration <= maxIterations) && (Math.Abs(optionPrice - doubledPrice) > tolerance))
             {
-                assetPricePrice = upperAssetPrice + Math.Abs(lowerAssetPrice - upperAssetPrice) * 0.5;
+                trialAssetPrice = lowAssetPrice + Math.Abs(highAssetPrice - lowAssetPrice) * 0.5;
 
-                optionPrice = OCClass2010.GetApproxOptionPrice_BL(optionType, assetPricePrice, optionStrike, yearsLeft, rate, carry, vol, modelType, branches, optionStyle);
+                optionPrice = OCClass2010.GetApproxOptionPrice_BL(optionType, trialAssetPrice, optionStrike, yearsLeft, rate, carry, vol, modelType, branches, optionStyle);
 
                 // Stops with 0 if the pricer yields NaN at some trial asset price.
                 if (Double.IsNaN(optionPrice))
@@ -551,30 +549,30 @@ namespace EvdeTec
 
                 // Calls gain value as the asset rises and puts lose value, so the bracket ends
                 // swap between the two types. Other type codes never narrow the bracket.
-                if (optionType == 3)
+                if (optionType == OCClass2010.CallOption)
                 {
-                    if (optionPrice < candidateAssetPrice)
+                    if (optionPrice < doubledPrice)
                     {
-                        upperAssetPrice = assetPricePrice;
+                        lowAssetPrice = trialAssetPrice;
                     }
                     else
                     {
-                        lowerAssetPrice = assetPricePrice;
+                        highAssetPrice = trialAssetPrice;
                     }
                 }
-                else if (optionType == 2)
+                else if (optionType == OCClass2010.PutOption)
                 {
-                    if (optionPrice < candidateAssetPrice)
+                    if (optionPrice < doubledPrice)
                     {
-                        lowerAssetPrice = assetPricePrice;
+                        highAssetPrice = trialAssetPrice;
                     }
                     else
                     {
-                        upperAssetPrice = assetPricePrice;
+                        lowAssetPrice = trialAssetPrice;
                     }
                 }
             }
-            return ((assetPricePrice - assetPrice) / assetPrice) * 100;
+            return ((trialAssetPrice - assetPrice) / assetPrice) * 100;
         }
         #endregion
     }
