@@ -268,8 +268,8 @@ namespace OCIndicators
             // prices and to the call-put gap when computing the forward.
             double expOne = Math.Exp(rate * yearsLeft1);
             double expTwo = Math.Exp(rate * yearsLeft2);
-            double callPriceActual1 = 0;
-            double callPriceActual2 = 0;
+            double closestStrike1 = 0;
+            double closestStrike2 = 0;
             // These keep the call − put gap with its sign; the starting value 999 bounds its size.
             // A chain with no usable strike leaves the at-the-money strike at 0.
             double lowestDifference1 = 999;
@@ -279,39 +279,39 @@ namespace OCIndicators
             // give the forward for the first expiry.
             for (int x = 0; x < OptionsChain1.Length; x++)
             {
-                double strike2 = OptionsChain1[x].Strike;
-                if (strike2 > 0 && OptionsChain1[x].CallMid > 0 && OptionsChain1[x].PutMid > 0)
+                double strike = OptionsChain1[x].Strike;
+                if (strike > 0 && OptionsChain1[x].CallMid > 0 && OptionsChain1[x].PutMid > 0)
                 {
-                    double test2 = OptionsChain1[x].CallMid - OptionsChain1[x].PutMid;
-                    if (Math.Abs(test2) < Math.Abs(lowestDifference1))
+                    double callMinusPut = OptionsChain1[x].CallMid - OptionsChain1[x].PutMid;
+                    if (Math.Abs(callMinusPut) < Math.Abs(lowestDifference1))
                     {
-                        lowestDifference1 = test2;
-                        callPriceActual1 = strike2;
+                        lowestDifference1 = callMinusPut;
+                        closestStrike1 = strike;
                     }
                 }
             }
 
             for (int x = 0; x < OptionsChain2.Length; x++)
             {
-                double strike3 = OptionsChain2[x].Strike;
-                if (strike3 > 0 && OptionsChain2[x].CallMid > 0 && OptionsChain2[x].PutMid > 0)
+                double strike = OptionsChain2[x].Strike;
+                if (strike > 0 && OptionsChain2[x].CallMid > 0 && OptionsChain2[x].PutMid > 0)
                 {
-                    double test3 = OptionsChain2[x].CallMid - OptionsChain2[x].PutMid;
-                    if (Math.Abs(test3) < Math.Abs(lowestDifference2))
+                    double callMinusPut = OptionsChain2[x].CallMid - OptionsChain2[x].PutMid;
+                    if (Math.Abs(callMinusPut) < Math.Abs(lowestDifference2))
                     {
-                        lowestDifference2 = test3;
-                        callPriceActual2 = strike3;
+                        lowestDifference2 = callMinusPut;
+                        closestStrike2 = strike;
                     }
                 }
             }
 
             // Forward level F = K + e^(rT)·(C − P) at the closest strike, so it falls below the
             // strike when the put is worth more than the call.
-            double fStar1 = callPriceActual1 + expOne * lowestDifference1;
-            double fStar2 = callPriceActual2 + expTwo * lowestDifference2;
+            double fStar1 = closestStrike1 + expOne * lowestDifference1;
+            double fStar2 = closestStrike2 + expTwo * lowestDifference2;
 
-            double callPrice1 = 0;
-            double callPrice2 = 0;
+            double atmStrike1 = 0;
+            double atmStrike2 = 0;
             double priceDifference1 = 999;
 
             //sets the indexes pointed to the correct values
@@ -320,28 +320,28 @@ namespace OCIndicators
             // is where the put-side and call-side sweeps split.
             for (int x = 0; x < OptionsChain1.Length; x++)
             {
-                double strike4 = OptionsChain1[x].Strike;
-                if (strike4 > 0 && strike4 < fStar1 && fStar1 - strike4 < priceDifference1)
+                double strike = OptionsChain1[x].Strike;
+                if (strike > 0 && strike < fStar1 && fStar1 - strike < priceDifference1)
                 {
-                    priceDifference1 = fStar1 - strike4;
-                    callPrice1 = strike4;
+                    priceDifference1 = fStar1 - strike;
+                    atmStrike1 = strike;
                     indexOne = x;
                 }
             }
-            double strike5; double priceDifference2 = 999;
+            double priceDifference2 = 999;
             for (int x = 0; x < OptionsChain2.Length; x++)
             {
-                strike5 = OptionsChain2[x].Strike;
-                if (strike5 > 0 && strike5 < fStar2 && fStar2 - strike5 < priceDifference2)
+                double strike = OptionsChain2[x].Strike;
+                if (strike > 0 && strike < fStar2 && fStar2 - strike < priceDifference2)
                 {
-                    priceDifference2 = fStar2 - strike5;
-                    callPrice2 = strike5;
+                    priceDifference2 = fStar2 - strike;
+                    atmStrike2 = strike;
                     indexTwo = x;
                 }
             }
 
             // These are the values to add to the final calculation
-            double SumQ1 = 0; double SumQ2 = 0; double two = 0;
+            double SumQ1 = 0; double SumQ2 = 0;
 
             //value is to track how many zeros have been seen
             double blankCounter = 0; double callBlankCounter = 0;
@@ -378,7 +378,7 @@ namespace OCIndicators
                     }
                     // Only out-of-the-money puts below the at-the-money strike are summed. Two
                     // zero bids in a row end the sweep.
-                    if (TempStrike < callPrice1 && blankCounter < 2)
+                    if (TempStrike < atmStrike1 && blankCounter < 2)
                     {
                         if (BidMaybeZero == 0)
                         { blankCounter += 1; }
@@ -402,7 +402,7 @@ namespace OCIndicators
                 if (TempStrike > 0)
                 {
                     double BidMaybeZero = OptionsChain1[x].CallBid; double Midpoint = OptionsChain1[x].CallMid;
-                    double DumbMidpoint = OptionsChain1[x].PutMid; double Delta; double Answer;
+                    double PutMidpoint = OptionsChain1[x].PutMid; double Delta; double Answer;
                     // The highest strike has no upper neighbour, so its width is the full gap to
                     // the strike below.
                     if (x == OptionsChain1.Length - 1)
@@ -421,7 +421,7 @@ namespace OCIndicators
                     }
                     // Only calls above the at-the-money strike are summed, with the same rule that
                     // two zero bids in a row stop the sweep.
-                    if (TempStrike > callPrice1 && callBlankCounter < 2)
+                    if (TempStrike > atmStrike1 && callBlankCounter < 2)
                     {
                         if (BidMaybeZero == 0) { callBlankCounter += 1; }
                         else
@@ -431,8 +431,8 @@ namespace OCIndicators
                             if (callBlankCounter > 0) { callBlankCounter = 0; }
                         }
                     }
-                    else if (TempStrike == callPrice1)
-                    { Answer = (Delta / (TempStrike * TempStrike)) * expOne * ((Midpoint + DumbMidpoint) / 2); SumQ1 += Answer; }
+                    else if (TempStrike == atmStrike1)
+                    { Answer = (Delta / (TempStrike * TempStrike)) * expOne * ((Midpoint + PutMidpoint) / 2); SumQ1 += Answer; }
                     if (callBlankCounter == 2) { break; }
                 }
             }
@@ -467,7 +467,7 @@ namespace OCIndicators
 
                         Delta = (Upper - Lower) / 2; //1/2 width of strikes on either side of current
                     }
-                    if (TempStrike < callPrice2 && blankCounter < 2)
+                    if (TempStrike < atmStrike2 && blankCounter < 2)
                     {
                         if (BidMaybeZero == 0) { blankCounter += 1; }
                         else
@@ -488,7 +488,7 @@ namespace OCIndicators
                 {
                     double BidMaybeZero = OptionsChain2[x].CallBid;
                     double Midpoint = OptionsChain2[x].CallMid;
-                    double DumbMidpoint = OptionsChain2[x].PutMid;
+                    double PutMidpoint = OptionsChain2[x].PutMid;
                     double Delta; double Answer;
                     if (x == OptionsChain2.Length - 1)
                     {
@@ -508,7 +508,7 @@ namespace OCIndicators
 
                         Delta = (Upper - Lower) / 2;
                     }
-                    if (TempStrike > callPrice2 && callBlankCounter < 2)
+                    if (TempStrike > atmStrike2 && callBlankCounter < 2)
                     {
                         if (BidMaybeZero == 0) { callBlankCounter += 1; }
                         else
@@ -518,9 +518,9 @@ namespace OCIndicators
                             if (callBlankCounter > 0) { callBlankCounter = 0; }
                         }
                     }
-                    else if (TempStrike == callPrice2)
+                    else if (TempStrike == atmStrike2)
                     {
-                        Answer = (Delta / (TempStrike * TempStrike)) * expTwo * ((Midpoint + DumbMidpoint) / 2);
+                        Answer = (Delta / (TempStrike * TempStrike)) * expTwo * ((Midpoint + PutMidpoint) / 2);
                         SumQ2 += Answer;
                     }
                     if (callBlankCounter == 2) { break; }
@@ -528,12 +528,12 @@ namespace OCIndicators
             }
             // Variance per expiry is (2/T)·ΣQ − (F/K0 − 1)²/T. K0 is 0 if no strike was below the
             // forward, and then the correction term becomes infinite.
-            two = (2 / yearsLeft1) * SumQ1;
-            double four2 = (2 / yearsLeft2) * SumQ2;
-            double three = Math.Pow((fStar1 / callPrice1) - 1, 2) / yearsLeft1;
-            double three2 = Math.Pow((fStar2 / callPrice2) - 1, 2) / yearsLeft2;
-            double one = two - three;
-            double one2 = four2 - three2;
+            double sigmaSquared1 = (2 / yearsLeft1) * SumQ1;
+            double sigmaSquared2 = (2 / yearsLeft2) * SumQ2;
+            double forwardTerm1 = Math.Pow((fStar1 / atmStrike1) - 1, 2) / yearsLeft1;
+            double forwardTerm2 = Math.Pow((fStar2 / atmStrike2) - 1, 2) / yearsLeft2;
+            double variance1 = sigmaSquared1 - forwardTerm1;
+            double variance2 = sigmaSquared2 - forwardTerm2;
             // 43200 minutes is 30 days, so the two variances are interpolated to a 30-day horizon.
             // Equal expiries make m2 - m1 zero.
             double minutes = 43200; double minutesInYear = 525600;
@@ -541,8 +541,8 @@ namespace OCIndicators
             double m2 = yearsLeft2 * minutesInYear;
             // Weights are linear in minutes. With m1 = 20 days and m2 = 40 days, each expiry gets
             // half.
-            double Final = yearsLeft1 * one * ((m2 - minutes) / (m2 - m1));
-            Final += yearsLeft2 * one2 * ((minutes - m1) / (m2 - m1));
+            double Final = yearsLeft1 * variance1 * ((m2 - minutes) / (m2 - m1));
+            Final += yearsLeft2 * variance2 * ((minutes - m1) / (m2 - m1));
             // Scales the 30-day variance up to a year before taking the root. A negative Final
             // gives NaN.
             return Math.Sqrt(Final * (minutesInYear / minutes));
@@ -558,25 +558,25 @@ namespace OCIndicators
             //creates a matrix to deal with putting the coefficients in
             double[,] CoefficientMatrix = new double[rows, rows];
             //total sum of the OI used to calculate w/i
-            double OICall = 0;
+            double TotalOI = 0;
             for (int x = 0; x < rows; x++)
             {
-                OICall += OptionsArray[x, 1];
+                TotalOI += OptionsArray[x, 1];
             }
             //sets the w value, put call
             for (int x = 0; x < rows; x++)
             {
                 // A total open interest of 0 makes every weight NaN.
-                CoefficientMatrix[x, 0] = OptionsArray[x, 1] / OICall;
+                CoefficientMatrix[x, 0] = OptionsArray[x, 1] / TotalOI;
             }
             //loop for index calculation of w/i
             for (int x = 0; x < rows; x++)
             {
                 // Distance from the asset price as a fraction of it. Strikes 25% or more away get
                 // a weight of 0.
-                double Test = Math.Abs(AssetPrice - OptionsArray[x, 0]) / AssetPrice;
-                if (Test < 0.25)
-                { CoefficientMatrix[x, 1] = Math.Pow(Test - 0.25, 2) / Math.Pow(0.25, 2); }
+                double Distance = Math.Abs(AssetPrice - OptionsArray[x, 0]) / AssetPrice;
+                if (Distance < 0.25)
+                { CoefficientMatrix[x, 1] = Math.Pow(Distance - 0.25, 2) / Math.Pow(0.25, 2); }
                 else
                 { CoefficientMatrix[x, 1] = 0; }
             }
@@ -609,7 +609,7 @@ namespace OCIndicators
             // Prices once at the starting asset price to get the premium that the search works
             // against.
             OCClass2010.SyvoFen_BL(ref OCS);
-            if (OCS.ResultCode != 0)
+            if (OCS.ResultCode != OCClass2010.OC_SUCCEEDED)
             { return 0; }
             // Premiums under 0.01 return 0 without searching, and assetValueResult stays 0.
             if (OCS.OptionPrice < 0.01) { return 0; }
@@ -622,12 +622,12 @@ namespace OCIndicators
             for (double result = 0; result < TargetOutcome && currentAttempt < maxAttempts;
                 currentAttempt += 1, result = OCS.OptionPrice)
             {
-                // OptionType 3 moves the price up by 0.1% of the start price per step, and every
-                // other type moves it down.
-                OCS.AssetPrice = (OCS.OptionType == 3) ? OCS.AssetPrice +
+                // A call moves the price up by 0.1% of the start price per step, and every other
+                // type moves it down.
+                OCS.AssetPrice = (OCS.OptionType == OCClass2010.CallOption) ? OCS.AssetPrice +
                 IncrementSize : OCS.AssetPrice - IncrementSize;
                 OCClass2010.SyvoFen_BL(ref OCS);
-                if (OCS.ResultCode != 0)
+                if (OCS.ResultCode != OCClass2010.OC_SUCCEEDED)
                 { return 0; }
             }
             assetValueResult = OCS.AssetPrice;
@@ -659,7 +659,7 @@ namespace OCIndicators
             double dSection = (aSection + (bSection * yearsLeft)) / cSection;
             //if put, subtract the normal function, reason for 1 - N(d2) with precision changes.  
             //has to do with the asymmetrical nature of lognormal distribution
-            if (OptionType == 3) { returnValue = OCClass2010.CND_BL(dSection); }
+            if (OptionType == OCClass2010.CallOption) { returnValue = OCClass2010.CND_BL(dSection); }
             else { returnValue = 1 - OCClass2010.CND_BL(dSection); }
             return returnValue;
         }
