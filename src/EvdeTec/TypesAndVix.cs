@@ -166,7 +166,7 @@ namespace EvdeTec
         /// Expects strikes in ascending order. Fewer than two strikes give 0 because DeltaK needs a
         /// neighbour.
         /// </summary>
-        private static double calculateContributionSum(OCIndicators.OptionsChainStruct[] arr, double ExpRateYears, double AtmStrike)
+        private static double calculateContributionSum(OCIndicators.OptionsChainStruct[] arr, double GrowthFactor, double AtmStrike)
         {
             if (arr.Length <= 1)
             {
@@ -207,8 +207,7 @@ namespace EvdeTec
                     // 100, the 95 strike gets (100-90)/2 = 5.
                     DeltaK_i = (arr[i + 1].Strike - arr[i - 1].Strike) / 2.0;
                 }
-                // ExpRateYears is the growth factor exp(rate*t), not a time.
-                contribution = (DeltaK_i / (k_i * k_i)) * ExpRateYears * Q_k_i;
+                contribution = (DeltaK_i / (k_i * k_i)) * GrowthFactor * Q_k_i;
                 sum += contribution;
             }
             return sum;
@@ -224,27 +223,23 @@ namespace EvdeTec
             trimmedSides = false;
             var exp1 = Math.Exp(rate * yearsLeft1);
             var exp2 = Math.Exp(rate * yearsLeft2);
-            var FF1 = 0.0;
-            var FF2 = 0.0;
-            var diff1 = 999.0;
-            var diff2 = 999.0;
             var res = OptionsChain1.Where(ocs => ocs.CallMid > 0 && ocs.PutMid > 0).Select(ocs => new
             {
                 Diff = ocs.CallMid - ocs.PutMid,
-                FwdStrike = ocs.Strike
+                Strike = ocs.Strike
             }).Aggregate((p1, p2) => Math.Abs(p1.Diff) < Math.Abs(p2.Diff) ? p1 : p2);
-            diff1 = res.Diff;
-            FF1 = res.FwdStrike;
+            var diff1 = res.Diff;
+            var ClosestStrike1 = res.Strike;
             var res2 = OptionsChain2.Where(ocs => ocs.CallMid > 0 && ocs.PutMid > 0).Select(ocs => new
             {
                 Diff = ocs.CallMid - ocs.PutMid,
-                FwdStrike = ocs.Strike
+                Strike = ocs.Strike
             }).Aggregate((p1, p2) => Math.Abs(p1.Diff) < Math.Abs(p2.Diff) ? p1 : p2);
-            diff2 = res2.Diff;
-            FF2 = res2.FwdStrike;
+            var diff2 = res2.Diff;
+            var ClosestStrike2 = res2.Strike;
             // Find ForwardPrice : Strike* = Strike + exp(rate * time) * (call mid - put mid)
-            var ForwardPrice1 = FF1 + exp1 * diff1;
-            var ForwardPrice2 = FF2 + exp2 * diff2;
+            var ForwardPrice1 = ClosestStrike1 + exp1 * diff1;
+            var ForwardPrice2 = ClosestStrike2 + exp2 * diff2;
             // Find ATM_step : Strike Below Strike*
             OCIndicators.OptionsChainStruct optsStruct1 = OptionsChain1.LastOrDefault(ocs => ocs.Strike <= ForwardPrice1);
             OCIndicators.OptionsChainStruct optsStruct2 = OptionsChain2.LastOrDefault(ocs => ocs.Strike <= ForwardPrice2);
@@ -264,14 +259,14 @@ namespace EvdeTec
             // Find sigma1 squared
             var sigma1_sq = (2 / yearsLeft1) * optsSum1;
             var sigma2_sq = (2 / yearsLeft2) * optsSum2;
-            // Part 2
-            var ForawrdPart1 = Math.Pow((ForwardPrice1 / AtmStrike1) - 1, 2) / yearsLeft1;
-            var ForawrdPart2 = Math.Pow((ForwardPrice2 / AtmStrike2) - 1, 2) / yearsLeft2;
+            // Find the forward terms
+            var ForwardPart1 = Math.Pow((ForwardPrice1 / AtmStrike1) - 1, 2) / yearsLeft1;
+            var ForwardPart2 = Math.Pow((ForwardPrice2 / AtmStrike2) - 1, 2) / yearsLeft2;
 
 
             // Find Variance1 & Variance2
-            var Variance1 = sigma1_sq - ForawrdPart1;
-            var Variance2 = sigma2_sq - ForawrdPart2;
+            var Variance1 = sigma1_sq - ForwardPart1;
+            var Variance2 = sigma2_sq - ForwardPart2;
 
             // Find T1 and T2 minutes
             var minutesInTarget = 30 * 24 * 60.0;
