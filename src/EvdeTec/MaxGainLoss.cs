@@ -166,29 +166,27 @@ namespace EvdeTec
             var result = new List<BEData>();
 
             //value of whole legs of spread when stock price = 0
-            var strikePrices = from m in legs where InstrumentHelper.IsOption(m.DataRow) select m.DataRow into m
-                               select m.Strike into m
-                               select m;
+            var strikePrices = from m in legs where InstrumentHelper.IsOption(m.DataRow) select m.DataRow.Strike;
             var distinctStrikes = from m in strikePrices.Distinct()
                                   orderby m
                                   select m;
 
-            double premuimPaid = 0;
+            double premiumPaid = 0;
 
             if (!double.IsNaN(spreadUserPrice))
             {
                 // A user price is per unit of the reduced spread; e.g. 1.50 with contract size 100
                 // and legs 2 and -4 (GCD 2) gives 300.
-                premuimPaid = spreadUserPrice * legs.GetContractSize() * legs.Qty(); //(XCO-65) Scale, Qty:must be the same at first.
+                premiumPaid = spreadUserPrice * legs.GetContractSize() * legs.Qty(); //(XCO-65) Scale, Qty:must be the same at first.
             }
             else
             {
-                premuimPaid = PremiumPaid(legs);
+                premiumPaid = PremiumPaid(legs);
             }
             double lastStockPrice = 0;
             // Payoff is piecewise linear between strikes, so sampling at 0 and each strike finds
             // every sign change.
-            double lastValue = CalcSpreadValue(legs, lastStockPrice) - premuimPaid; //Xco-65 
+            double lastValue = CalcSpreadValue(legs, lastStockPrice) - premiumPaid; //Xco-65 
             if (double.IsNaN(lastValue))
             {
                 // Any NaN value, e.g. from NaN quotes, discards all break-evens instead of
@@ -198,7 +196,7 @@ namespace EvdeTec
 
             foreach (var currentStockPrice in distinctStrikes)
             {
-                double value = CalcSpreadValue(legs, currentStockPrice) - premuimPaid;
+                double value = CalcSpreadValue(legs, currentStockPrice) - premiumPaid;
                 if (double.IsNaN(value))
                 {
                     return new BEData[0];
@@ -224,7 +222,7 @@ namespace EvdeTec
                 // Past the highest strike the payoff is linear, so one point 10 above gives the
                 // tail slope.
                 double currentStockPrice = lastStockPrice + 10;
-                double value = CalcSpreadValue(legs, currentStockPrice) - premuimPaid;
+                double value = CalcSpreadValue(legs, currentStockPrice) - premiumPaid;
                 if (double.IsNaN(value))
                 {
                     return new BEData[0];

@@ -129,8 +129,8 @@ namespace OCIndicators
             double Part3 = (1.781478 * SECOND);
             double Part4 = (-1.821256 * THIRD);
             double Part5 = (1.330274 * FOURTH);
-            double GETTHEREYET = APRIME * (Part1 + Part2 + Part3 + Part4 + Part5);
-            double Final = 1 - GETTHEREYET;
+            double TAIL = APRIME * (Part1 + Part2 + Part3 + Part4 + Part5);
+            double Final = 1 - TAIL;
 
             // Negative inputs use symmetry: N(−x) = 1 − N(x). A NaN input fails both comparisons
             // and throws.
