@@ -204,7 +204,7 @@ namespace EvdeTec
                 return;
             }
 
-            double fcIv = 0;
+            double packedIv = 0;
 
             #region General Variables
             double t = OCS.DaysToSettlement / 365.0;
@@ -231,7 +231,7 @@ namespace EvdeTec
                 IVStruct ivs = CalculateIV_RAR(OCS.OptionType, OCS.AssetPrice, OCS.StrikePrice, t, OCS.Rate, OCS.Carry, OCS.OptionPrice, OCS.ModelType, OCS.Branches, OCS.OptionStyle);
                 // The packed form is kept apart because OCS.Volatility must hold the plain iv for
                 // the price and Greek steps below. It is written back only at the end.
-                fcIv = IVConverter.MergeStatus(ivs.implVol, ivs.Status);
+                packedIv = IVConverter.MergeStatus(ivs.implVol, ivs.Status);
                 OCS.Volatility = ivs.implVol;
                 ivStatus = ivs.Status;
             }
@@ -276,7 +276,7 @@ namespace EvdeTec
                     OCS.OptionPrice = 0;
                     if ((OCS.infoRequested & (int)OCSFlags.fqOptionImplVol) != 0)
                     {
-                        OCS.Volatility = fcIv;
+                        OCS.Volatility = packedIv;
                     }
                     return;
                 }
@@ -308,7 +308,7 @@ namespace EvdeTec
             {
                 // From here on, Volatility holds the packed status-plus-iv double, to be decoded
                 // with IVConverter.
-                OCS.Volatility = fcIv;
+                OCS.Volatility = packedIv;
             }
 
 
