@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using BTreeData = OCBISTData.Model_BISTData;
+using OCBISTData;
 
 namespace EvdeTec
 {
@@ -2119,22 +2119,22 @@ namespace EvdeTec
                     case BlackScholesModel:
                     case BlackModel:
                         bReturnResult =
-                            (Math.Abs(dValue - BTreeData.GetBlackScholesCallResult(indexResult)) <= 0.0001);
+                            (Math.Abs(dValue - Model_BISTData.GetBlackScholesCallResult(indexResult)) <= 0.0001);
                         break;
 
                     case Bjerk1993Model:
                         bReturnResult =
-                            (Math.Abs(dValue - BTreeData.GetBjerk1993CallResult(indexResult)) <= 0.0001);
+                            (Math.Abs(dValue - Model_BISTData.GetBjerk1993CallResult(indexResult)) <= 0.0001);
                         break;
 
                     case Bjerk2002Model:
                         bReturnResult =
-                            (Math.Abs(dValue - BTreeData.GetBjerk2002CallResult(indexResult)) <= 0.0001);
+                            (Math.Abs(dValue - Model_BISTData.GetBjerk2002CallResult(indexResult)) <= 0.0001);
                         break;
 
                     case BinomialModel:
                         bReturnResult =
-                            (Math.Abs(dValue - BTreeData.GetBinomialCallResult(indexResult)) <= 0.0001);
+                            (Math.Abs(dValue - Model_BISTData.GetBinomialCallResult(indexResult)) <= 0.0001);
                         break;
                 }
             }
@@ -2145,22 +2145,22 @@ namespace EvdeTec
                     case BlackScholesModel:
                     case BlackModel:
                         bReturnResult =
-                            (Math.Abs(dValue - BTreeData.GetBlackScholesPutResult(indexResult)) <= 0.0001);
+                            (Math.Abs(dValue - Model_BISTData.GetBlackScholesPutResult(indexResult)) <= 0.0001);
                         break;
 
                     case Bjerk1993Model:
                         bReturnResult =
-                            (Math.Abs(dValue - BTreeData.GetBjerk1993PutResult(indexResult)) <= 0.0001);
+                            (Math.Abs(dValue - Model_BISTData.GetBjerk1993PutResult(indexResult)) <= 0.0001);
                         break;
 
                     case Bjerk2002Model:
                         bReturnResult =
-                            (Math.Abs(dValue - BTreeData.GetBjerk2002PutResult(indexResult)) <= 0.0001);
+                            (Math.Abs(dValue - Model_BISTData.GetBjerk2002PutResult(indexResult)) <= 0.0001);
                         break;
 
                     case BinomialModel:
                         bReturnResult =
-                            (Math.Abs(dValue - BTreeData.GetBinomialPutResult(indexResult)) <= 0.0001);
+                            (Math.Abs(dValue - Model_BISTData.GetBinomialPutResult(indexResult)) <= 0.0001);
                         break;
                 }
             } // End if (optionType == CALL_OP)
