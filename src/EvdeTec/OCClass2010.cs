@@ -1770,74 +1770,74 @@ namespace EvdeTec
 
         private static bool ValidateExpirationDateVSTerm(System.DateTime ExpDate, int OptionTerm)
         {
-            bool B = true;
-            int x = 0;
+            bool valid = true;
+            int lastDay = 0;
 
-            // termIgnore, and any other value, matches no case and keeps B true, so the check
+            // termIgnore, and any other value, matches no case and keeps valid true, so the check
             // passes.
             switch (OptionTerm)
             {
                 case termWeekly:
                     // The weekly check compares only day-of-month numbers, so an expiry in the
                     // next month gives a negative difference and passes.
-                    B = (ExpDate.DayOfWeek == System.DayOfWeek.Friday && (ExpDate.Day - System.DateTime.Today.Day) < 9);
+                    valid = (ExpDate.DayOfWeek == System.DayOfWeek.Friday && (ExpDate.Day - System.DateTime.Today.Day) < 9);
                     break;
                 case termMonthly:
-                    B = (ExpDate.DayOfWeek == System.DayOfWeek.Saturday && (ExpDate.Day >= 16 && ExpDate.Day <= 23));
+                    valid = (ExpDate.DayOfWeek == System.DayOfWeek.Saturday && (ExpDate.Day >= 16 && ExpDate.Day <= 23));
                     break;
                 case termQuarterly:
                     switch (ExpDate.Month)
                     {
                         case 3:
                         case 12:
-                            x = 31;
+                            lastDay = 31;
                             break;
                         case 6:
                         case 9:
-                            x = 30;
+                            lastDay = 30;
                             break;
                     }
-                    if (x > 0)
+                    if (lastDay > 0)
                     {
-                        System.DateTime D;
+                        System.DateTime quarterEnd;
 
                         // The last day of the quarter month, for March, June, September and
                         // December only, is rolled back from a weekend to Friday. Any other month
                         // fails the check.
-                        D = new System.DateTime(ExpDate.Year, ExpDate.Month, x);
+                        quarterEnd = new System.DateTime(ExpDate.Year, ExpDate.Month, lastDay);
 
-                        if (D.DayOfWeek == System.DayOfWeek.Saturday)
-                            D = D.AddDays(-1);
-                        else if (D.DayOfWeek == System.DayOfWeek.Sunday)
-                            D = D.AddDays(-2);
+                        if (quarterEnd.DayOfWeek == System.DayOfWeek.Saturday)
+                            quarterEnd = quarterEnd.AddDays(-1);
+                        else if (quarterEnd.DayOfWeek == System.DayOfWeek.Sunday)
+                            quarterEnd = quarterEnd.AddDays(-2);
 
-                        B = (D.Day == ExpDate.Day);		// D = adjusted end of month day
+                        valid = (quarterEnd.Day == ExpDate.Day);		// quarterEnd = adjusted end of month day
                     }
                     else
                     {
-                        B = false;
+                        valid = false;
                     }
                     break;
 
                 // End-of-month expiry is the last calendar day of the month, moved back to Friday
                 // when it falls on a weekend.
                 case termEOM:
-                    System.DateTime B1;
-                    B1 = new System.DateTime(ExpDate.Year, ExpDate.Month, System.DateTime.DaysInMonth(ExpDate.Year, ExpDate.Month));
+                    System.DateTime monthEnd;
+                    monthEnd = new System.DateTime(ExpDate.Year, ExpDate.Month, System.DateTime.DaysInMonth(ExpDate.Year, ExpDate.Month));
 
-                    if (B1.DayOfWeek == System.DayOfWeek.Saturday)
+                    if (monthEnd.DayOfWeek == System.DayOfWeek.Saturday)
                     {
-                        B1 = B1.AddDays(-1);
+                        monthEnd = monthEnd.AddDays(-1);
                     }
-                    else if (B1.DayOfWeek == System.DayOfWeek.Sunday)
+                    else if (monthEnd.DayOfWeek == System.DayOfWeek.Sunday)
                     {
-                        B1 = B1.AddDays(-2);
+                        monthEnd = monthEnd.AddDays(-2);
                     }
 
-                    B = (B1.Day == ExpDate.Day);
+                    valid = (monthEnd.Day == ExpDate.Day);
                     break;
             }
-            return B;
+            return valid;
         }  // End ValidateExpirationDateVSTerm()
 
         private static int CheckForInvalidEntries(SyvoFenStruct OCS)
