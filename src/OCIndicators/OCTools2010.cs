@@ -187,16 +187,16 @@ namespace OCIndicators
                 // The lists are kept oldest first, so the last Length entries that StandardDeviation
                 // reads are the newest. The up and down deviations are taken only from their own
                 // signed returns.
-                double durationU = OCTools.StandardDeviation(dubUpsideList, Length);
-                double durationD = OCTools.StandardDeviation(dubDownsideList, Length);
-                double STOT = OCTools.StandardDeviation(dubTotalList, Length);
-                // Splits the total deviation between the two sides by their weight. With durationU
-                // = 3 and durationD = 4, the upside gets 3/5 and the downside 4/5 of STOT, and the
-                // squares of those shares add up to 1.
-                UpsideVolatility = durationU / Math.Sqrt(durationU * durationU + durationD 
-                    * durationD) * STOT * Math.Sqrt(DataPerYear);
-                DownsideVolatility = durationD / Math.Sqrt(durationU * durationU + durationD * 
-                    durationD) * STOT * Math.Sqrt(DataPerYear);
+                double upDeviation = OCTools.StandardDeviation(dubUpsideList, Length);
+                double downDeviation = OCTools.StandardDeviation(dubDownsideList, Length);
+                double totalDeviation = OCTools.StandardDeviation(dubTotalList, Length);
+                // Splits the total deviation between the two sides by their weight. With upDeviation
+                // = 3 and downDeviation = 4, the upside gets 3/5 and the downside 4/5 of
+                // totalDeviation, and the squares of those shares add up to 1.
+                UpsideVolatility = upDeviation / Math.Sqrt(upDeviation * upDeviation + downDeviation 
+                    * downDeviation) * totalDeviation * Math.Sqrt(DataPerYear);
+                DownsideVolatility = downDeviation / Math.Sqrt(upDeviation * upDeviation + downDeviation * 
+                    downDeviation) * totalDeviation * Math.Sqrt(DataPerYear);
                 blVol = true;
             }
             else
