@@ -259,7 +259,7 @@ namespace EvdeTec
             // Find sigma1 squared
             var sigma1_sq = (2 / yearsLeft1) * optsSum1;
             var sigma2_sq = (2 / yearsLeft2) * optsSum2;
-            // Find the forward terms
+            // Find ForwardPart1 & ForwardPart2
             var ForwardPart1 = Math.Pow((ForwardPrice1 / AtmStrike1) - 1, 2) / yearsLeft1;
             var ForwardPart2 = Math.Pow((ForwardPrice2 / AtmStrike2) - 1, 2) / yearsLeft2;
 

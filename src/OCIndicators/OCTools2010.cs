@@ -530,10 +530,10 @@ namespace OCIndicators
             // forward, and then the correction term becomes infinite.
             double sigmaSquared1 = (2 / yearsLeft1) * SumQ1;
             double sigmaSquared2 = (2 / yearsLeft2) * SumQ2;
-            double forwardTerm1 = Math.Pow((fStar1 / atmStrike1) - 1, 2) / yearsLeft1;
-            double forwardTerm2 = Math.Pow((fStar2 / atmStrike2) - 1, 2) / yearsLeft2;
-            double variance1 = sigmaSquared1 - forwardTerm1;
-            double variance2 = sigmaSquared2 - forwardTerm2;
+            double forwardPart1 = Math.Pow((fStar1 / atmStrike1) - 1, 2) / yearsLeft1;
+            double forwardPart2 = Math.Pow((fStar2 / atmStrike2) - 1, 2) / yearsLeft2;
+            double variance1 = sigmaSquared1 - forwardPart1;
+            double variance2 = sigmaSquared2 - forwardPart2;
             // 43200 minutes is 30 days, so the two variances are interpolated to a 30-day horizon.
             // Equal expiries make m2 - m1 zero.
             double minutes = 43200; double minutesInYear = 525600;
